@@ -372,10 +372,7 @@ public class GameUpdata:MonoBehaviour {
     /** 返回本地是否存在 */
     private bool existsFile(string path, string name)
     {
-        string temp = string.Empty;//JAR路径
-        temp = "jar:file://" + path + "//" + name;
-
-        FileInfo fileInfo = new FileInfo(temp);
+        FileInfo fileInfo = new FileInfo(path + "//" + name);
         return fileInfo.Exists;
     }
 
