@@ -1,5 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Xunit;
@@ -34,6 +36,22 @@ public class UpdataTest : PlayerTest
         Assert.Equal(102, stored);
         Assert.Equal("第二次", root.transform.FindChild("UpdataCanvas/UpdataExplain/Scroll View/Viewport/Content").GetComponent<Text>().text);
         Assert.Equal(1, root.transform.FindChild("UpdataCanvas/Progress").GetComponent<Scrollbar>().size);
+    }
+
+    [Fact]
+    public void ZipWithoutListMakesNothingObsolete()
+    {
+        Directory.CreateDirectory(download);
+        File.WriteAllText(Path.Combine(download, "old.txt"), "old");
+        List<float> positions = new List<float>();
+        IEnumerator unzip = ResourcesManage.Manage.Unzip(zip("a.txt", "a", "b/c.txt", "c"), positions.Add);
+        while (unzip.MoveNext()) { }
+        ResourcesManage.Manage.deleteObsoleteFile();
+        ResourcesManage.Manage.saveDownloadAssetInfo();
+        Assert.Equal(new[] { 0, 0.5f, 1 }, positions);
+        Assert.Equal("c", File.ReadAllText(Path.Combine(download, "b/c.txt")));
+        Assert.True(File.Exists(Path.Combine(download, "old.txt")));
+        Assert.False(File.Exists(Path.Combine(download, "AssetList.txt")));
     }
 
     [Fact]
