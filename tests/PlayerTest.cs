@@ -43,8 +43,9 @@ public abstract class PlayerTest
 
     protected void serve(string path, byte[] data)
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(serverFolder, path)));
-        File.WriteAllBytes(Path.Combine(serverFolder, path), data);
+        string file = Path.Combine(serverFolder, path);
+        Directory.CreateDirectory(Path.GetDirectoryName(file));
+        File.WriteAllBytes(file, data);
     }
 
     /** 压缩包：名字, 内容, 名字, 内容... */

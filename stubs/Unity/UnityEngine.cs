@@ -124,8 +124,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            return start((IEnumerator)method.Invoke(this, null), methodName);
+            return start((IEnumerator)method(methodName).Invoke(this, null), methodName);
         }
 
         /** 停掉以这个名字开始的协程 */
@@ -141,10 +140,15 @@ namespace UnityEngine
             return coroutine;
         }
 
+        private MethodInfo method(string methodName)
+        {
+            return GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        }
+
         internal void call(string methodName)
         {
-            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (method != null) method.Invoke(this, null);
+            MethodInfo found = method(methodName);
+            if (found != null) found.Invoke(this, null);
         }
 
         /** 一帧：Update，然后推进协程 */
