@@ -298,8 +298,9 @@ namespace UnityEngine
 
         private static Dictionary<string, string> read()
         {
-            if (!File.Exists(file)) return new Dictionary<string, string>();
-            return File.ReadAllLines(file).Select(line => line.Split('=', 2)).ToDictionary(pair => pair[0], pair => pair[1]);
+            string path = file;
+            if (!File.Exists(path)) return new Dictionary<string, string>();
+            return File.ReadAllLines(path).Select(line => line.Split('=', 2)).ToDictionary(pair => pair[0], pair => pair[1]);
         }
 
         public static int GetInt(string key, int defaultValue)
@@ -434,24 +435,30 @@ namespace UnityEngine
 
         public AndroidJavaObject(string className, params object[] args)
         {
-            java = "new " + className + "(" + string.Join(", ", args) + ")";
+            java = "new " + invocation(className, args);
         }
 
         /** 如 JAVA 的 Builder 调用，返回对象自己 */
         public T Call<T>(string methodName, params object[] args)
         {
-            java += "." + methodName + "(" + string.Join(", ", args) + ")";
+            java += "." + invocation(methodName, args);
             return (T)(object)this;
         }
 
         public void Call(string methodName, params object[] args)
         {
-            Console.WriteLine(java + "." + methodName + "(" + string.Join(", ", args) + ")");
+            Console.WriteLine(java + "." + invocation(methodName, args));
         }
 
         public override string ToString()
         {
             return java;
+        }
+
+        /** 一次 JAVA 调用的写法：名字(参数, ...) */
+        internal static string invocation(string name, object[] args)
+        {
+            return name + "(" + string.Join(", ", args) + ")";
         }
 
         public void Dispose()
@@ -486,7 +493,7 @@ namespace UnityEngine
 
         public T CallStatic<T>(string methodName, params object[] args)
         {
-            return answer<T>(className, methodName, className + "." + methodName + "(" + string.Join(", ", args) + ")");
+            return answer<T>(className, methodName, className + "." + invocation(methodName, args));
         }
 
         public void CallStatic(string methodName, params object[] args)
