@@ -28,6 +28,13 @@ public abstract class PlayerTest
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", dataPath);
         foreach (string folder in Directory.GetDirectories(serverFolder)) Directory.Delete(folder, true);
+        restart();
+    }
+
+    /** 下一次 run 是新的一次启动：新的界面，清空打印 */
+    protected void restart()
+    {
+        root = null;
         SceneManager.loadedScene = null;
         lock (output) output.GetStringBuilder().Clear();
     }

@@ -91,9 +91,7 @@ public class UpdataTest : PlayerTest
         Assert.Contains("log opcode=1540 device=" + SystemInfo.deviceUniqueIdentifier + " step=GetBegin channelId=1", printed);
 
         PlayerPrefs.SetInt("PP_GAME_LOG", 1);
-        lock (output) output.GetStringBuilder().Clear();
-        UnityEngine.SceneManagement.SceneManager.loadedScene = null;
-        root = null;
+        restart();
         Assert.True(run(loaded));
         Thread.Sleep(300);
         Assert.DoesNotContain("log opcode", printed);
