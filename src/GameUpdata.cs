@@ -376,22 +376,22 @@ public class GameUpdata:MonoBehaviour {
         return fileInfo.Exists;
     }
 
-    /** 保存文件 */
+    /** 保存文件：先写临时文件，写完再换掉同名文件，保存中断时不留下残缺的文件 */
     private bool storeFile(string path, string name, byte[] info)
     {
         FileStream fs;
-        FileInfo fileInfo = new FileInfo(path + "//" + name);
-        if (!fileInfo.Exists)
+        FileInfo fileInfo = new FileInfo(path + "//" + name + ".part");
+        fs = fileInfo.Create();
+        try
         {
-            fs = fileInfo.Create();
+            fs.Write(info, 0, info.Length);
         }
-        else
+        finally
         {
-            return true;
+            fs.Close();
+            fs.Dispose();
         }
-        fs.Write(info, 0, info.Length);
-        fs.Close();
-        fs.Dispose();
+        fileInfo.MoveTo(path + "//" + name, true);
         return true;
     }
 

@@ -23,6 +23,8 @@ public class AndroidTest : PlayerTest
         Directory.CreateDirectory(Path.Combine(dataPath, "Download"));
         serveVersion("102|http://www.update-server.example/download|game.apk|0.01|1|新版本|r102");
         serve("res/r102/Android/Test/game.apk", new byte[] { 1, 2, 3 });
+        Assert.True(run(() => tips.StartsWith("正在下载")));
+        File.WriteAllBytes(Path.Combine(dataPath, "game.apk"), new byte[] { 9 });     // 保存前已有同名的旧包：换成新下载的
         Assert.True(run(() => printed.Contains("startActivity")));
         Assert.Contains(install("game.apk"), printed);
         Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(dataPath, "game.apk")));
