@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.IO;
+using System.Globalization;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
@@ -233,7 +234,7 @@ public class GameUpdata:MonoBehaviour {
     /** 下载资源包 */
     private IEnumerator dowdloadRes(UpdataInfo needUpdataInfo, string fileName)
     {
-        targetProgress = 0;
+        _targetProgress = 0;
         progress.gameObject.SetActive(true);
         progress.size = 0;
         submitGameLog(needUpdataInfo.force == 0 ? "DownloadZIP" : "DownloadPackage");
@@ -295,7 +296,7 @@ public class GameUpdata:MonoBehaviour {
             else
             {
                 www.Dispose();
-                targetProgress = 0;
+                _targetProgress = 0;
                 showTips("下载更新文件失败，请检查网络");
                 yield return new WaitForSeconds(.5f);
             }
@@ -475,7 +476,7 @@ public class UpdataInfo
         id = int.Parse(parseDatas[0]);
         channelPath = parseDatas[1];
         resPath = parseDatas[2];
-        size = double.Parse(parseDatas[3]);
+        size = double.Parse(parseDatas[3], CultureInfo.InvariantCulture);
         force = int.Parse(parseDatas[4]);
         explain = parseDatas[5];
         resFolder = parseDatas[6];      
