@@ -380,9 +380,8 @@ public class GameUpdata:MonoBehaviour {
     /** 保存文件：先写临时文件，写完再换掉同名文件，保存中断时不留下残缺的文件 */
     private bool storeFile(string path, string name, byte[] info)
     {
-        FileStream fs;
         FileInfo fileInfo = new FileInfo(path + "//" + name + ".part");
-        fs = fileInfo.Create();
+        FileStream fs = fileInfo.Create();
         try
         {
             fs.Write(info, 0, info.Length);
@@ -508,8 +507,7 @@ public class NativeConnect
     {
         get
         {
-            string uuid = SystemInfo.deviceUniqueIdentifier;
-            return uuid;
+            return SystemInfo.deviceUniqueIdentifier;
         }
     }
 
