@@ -94,15 +94,15 @@ public class GameUpdata:MonoBehaviour {
 
         // 构建更新信息和版本号
         string beginPath = "http://www.update-server.example/try/version.fuck";  // 取得游戏更新信息加载地址
-        WWWForm wwForm = new WWWForm();
-        wwForm.AddField("spId", NativeConnect.Connect.ChannelID);
-        wwForm.AddField("version", getCurrentVersionCode());
-        wwForm.AddField("deviceCode", NativeConnect.Connect.UUID);
+        WWWForm wwwForm = new WWWForm();
+        wwwForm.AddField("spId", NativeConnect.Connect.ChannelID);
+        wwwForm.AddField("version", getCurrentVersionCode());
+        wwwForm.AddField("deviceCode", NativeConnect.Connect.UUID);
         int waitInt = 0;
         while (waitInt >= 0)
         {
             submitGameLog("GetBegin");
-            WWW www = new WWW(beginPath, wwForm);
+            WWW www = new WWW(beginPath, wwwForm);
             yield return www;
 
             // 检查更新信息
@@ -167,7 +167,7 @@ public class GameUpdata:MonoBehaviour {
                         string fileName = resPath.Substring(resPath.LastIndexOf("/") + 1);
                         if (!existsFile(Application.persistentDataPath, fileName))
                         {
-                            yield return dowdloadRes(needUpdataInfo, fileName);
+                            yield return downloadRes(needUpdataInfo, fileName);
                         }
                         else
                         {
@@ -184,7 +184,7 @@ public class GameUpdata:MonoBehaviour {
                 else
                 {
                     // 下载资源
-                    yield return dowdloadRes(needUpdataInfo, string.Empty);
+                    yield return downloadRes(needUpdataInfo, string.Empty);
                 }
             }
             else
@@ -232,7 +232,7 @@ public class GameUpdata:MonoBehaviour {
     }
 
     /** 下载资源包 */
-    private IEnumerator dowdloadRes(UpdataInfo needUpdataInfo, string fileName)
+    private IEnumerator downloadRes(UpdataInfo needUpdataInfo, string fileName)
     {
         _targetProgress = 0;
         progress.gameObject.SetActive(true);
@@ -722,13 +722,13 @@ public class NativeConnect
     /// 获取静态字段
     /// </summary>
     /// <typeparam name="T"></typeparam>
-    /// <param name="methodName"></param>
+    /// <param name="fieldName"></param>
     /// <returns></returns>
-    private T getStatic<T>(string methodName)
+    private T getStatic<T>(string fieldName)
     {
         using (AndroidJavaClass javaClass = new AndroidJavaClass(androidConnectClassName))
         {
-            return javaClass.GetStatic<T>(methodName);
+            return javaClass.GetStatic<T>(fieldName);
         }
     }
 }
